@@ -367,19 +367,19 @@ namespace KNmIcsprBD
         public int Generic(object pDataIN, out object pDataOUT)
         {
             Object[] ArrDataIN;
-            // A Null variant is sent as { "" }. Any other value must already be an object[], or
-            // the cast throws and surfaces through the last catch as a COMException.
-            if (pDataIN is System.DBNull)
-            {
-                ArrDataIN = new Object[1];
-                ArrDataIN[0] = "";
-            }
-            else
-            {
-                ArrDataIN = (Object[])pDataIN;
-            }
             try
             {
+                // A Null variant is sent as { "" }. Any other value must already be an object[], or
+                // the cast throws and surfaces through the last catch as a COMException.
+                if (pDataIN is System.DBNull)
+                {
+                    ArrDataIN = new Object[1];
+                    ArrDataIN[0] = "";
+                }
+                else
+                {
+                    ArrDataIN = (Object[])pDataIN;
+                }
                 Object[] DataOUT;
                 int iRetval = com.Generic(ArrDataIN, out DataOUT);
                 pDataOUT = DataOUT;
