@@ -130,7 +130,7 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             VerificarLogin();
-            Registrar("AS_GetRecords " + ProviderName + " " + CommandText + " " + Texto(Params, 0));
+            Registrar("AS_GetRecords " + ProviderName + " " + (CommandText ?? "null") + " " + Texto(Params, 0));
             RecsOut = Params.Length;
             lock (Deltas)
             {
