@@ -113,17 +113,10 @@ namespace KNmIcsprBD
             }
             catch (System.TimeoutException tim)
             {
+                // The server may have applied the delta before the timeout, so it is not sent
+                // again: the channel is rebuilt for the next call and the timeout is reported.
                 InicializaServer();
-                objReturn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (objReturn == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return objReturn;
-                }
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + Message);
             }
             catch (System.Exception ex)
             {
@@ -566,12 +559,10 @@ namespace KNmIcsprBD
             }
             catch (System.TimeoutException tim)
             {
+                // The server may have run the statement before the timeout, so it is not sent
+                // again: the channel is rebuilt for the next call and the timeout is reported.
                 InicializaServer(); 
-                object[] DataINLoc = (Object[])pDataIN;
-                Object[] DataOUTLoc;
-                iRetval = com.EjecutarSQL(DataINLoc, out DataOUTLoc, out pStError);
-                pDataOUT = DataOUTLoc;
-                return iRetval;
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {

@@ -136,17 +136,28 @@ namespace KNmIcsprBD.Tests
         }
 
         [Fact]
-        public void EjecutarSQL_TrasPerderLaConexion_RehaceElCanalYRepiteElLogin()
+        public void TrasPerderLaConexion_RehaceElCanalYRepiteElLogin_SinReenviarEscrituras()
         {
             Ingresar();
             int logins = Servidor.Llamadas.Count(llamada => llamada == "ProgramLogin ana");
             host.Close();
             host = Servidor.Abrir(puerto);
 
+            // On Mono the first call after the drop raises TimeoutException: a statement that may
+            // have run already is not sent again, but the channel and the login are rebuilt.
             object salida;
             string error;
-            Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
+            Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "UPDATE t" }, out salida, out error));
             Assert.Equal(logins + 1, Servidor.Llamadas.Count(llamada => llamada == "ProgramLogin ana"));
+            Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
+
+            host.Close();
+            host = Servidor.Abrir(puerto);
+            Midas.IAppServer servidor = cliente;
+            object owner = null;
+            int cuenta;
+            Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates("Nomina", new byte[] { 1 }, 0, out cuenta, ref owner));
+            Assert.DoesNotContain("Nomina", ((string)servidor.AS_GetProviderNames()).Split(','));
         }
 
         [Fact]
