@@ -59,7 +59,7 @@ namespace KNmIcsprBD
         /// Rebuilds the channel from the endpoint values saved by Set_Appserver, then replays the
         /// last login input. The contract needs a session (SessionMode.Required), so a new channel
         /// has no server-side login until ProgramLogin runs again. A login result of 1 is raised as
-        /// a COMException that carries the server's error text. This only works after Set_Appserver
+        /// a COMException that carries its error text. This only works after Set_Appserver
         /// and ProgramLogin have each succeeded at least once.
         /// </summary>
         private void InicializaServer()
@@ -339,17 +339,18 @@ namespace KNmIcsprBD
             }
             catch (System.ServiceModel.CommunicationException exo)
             {
-                // A lost connection or timeout during login is not thrown. The caller gets 0, the
-                // exception text in p_txtError, and the number 0 in place of the output array.
+                // A lost connection or timeout during login is not thrown. The caller gets 1, as for
+                // a refused login, the exception text in p_txtError, and the number 0 in place of
+                // the output array.
                 p_data_out = 0;
                 p_txtError = exo.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException tim)
             {
                 p_data_out = 0;
                 p_txtError = tim.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception ex)
             {

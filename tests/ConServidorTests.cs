@@ -51,6 +51,13 @@ namespace KNmIcsprBD.Tests
             Assert.Equal("Falta la clave", error);
             Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana", "secreta" }, out salida, out error));
             Assert.Equal(new object[] { "ana" }, (object[])salida);
+
+            // A login that fails on the way (on Mono a dropped session raises TimeoutException)
+            // is reported as 1, not as a successful login.
+            host.Close();
+            host = Servidor.Abrir(puerto);
+            Assert.Equal(1, cliente.ProgramLogin(new object[] { "ana", "secreta" }, out salida, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]
