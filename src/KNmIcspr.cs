@@ -576,15 +576,20 @@ namespace KNmIcsprBD
         #region Otros
         /// <summary>
         /// The endpoint values are kept so InicializaServer can build an identical channel later.
-        /// Each call replaces the channel reference with a new one.
+        /// Each call replaces the channel with a new one and aborts the one it replaces.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            ServiceReference.IKNmIcsprWCF anterior = com;
 
             // ServiceWrapper's arguments are passed through exactly as received.
             com = new ServiceWrapper<ServiceReference.IKNmIcsprWCF>(valueA, valueB).Channel;
+            if (anterior != null)
+            {
+                ((IClientChannel)anterior).Abort();
+            }
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
