@@ -417,7 +417,7 @@ namespace KNmIcsprBD
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message); ;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -442,7 +442,7 @@ namespace KNmIcsprBD
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message); ;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
 
         }
@@ -470,7 +470,7 @@ namespace KNmIcsprBD
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message); ;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -498,7 +498,7 @@ namespace KNmIcsprBD
             }
             catch (System.Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message); ;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
