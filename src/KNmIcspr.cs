@@ -142,7 +142,7 @@ namespace KNmIcsprBD
             // The service signature needs object[]. Any non-array value, including null, is
             // wrapped into a one-element array. For example, 5 becomes { 5 } and null becomes {
             // null }.
-            if (Params != null && Params is Object[] && !(Params is System.DBNull))
+            if (Params is Object[])
             {
                 ArrParams = (Object[])Params;
             }
@@ -481,8 +481,7 @@ namespace KNmIcsprBD
             try
             {
                 Object[] DataIN = (Object[])pDataIN;
-                int iRetval = com.GenerarRMT(DataIN);
-                return iRetval;
+                return com.GenerarRMT(DataIN);
             }
             catch (System.ServiceModel.FaultException er)
             {
