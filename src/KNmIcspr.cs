@@ -48,7 +48,7 @@ namespace KNmIcsprBD
         /// This text is shown for lost connections and timeouts that are not retried, after the
         /// exception type name.
         /// </summary>
-        private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private String MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
@@ -116,7 +116,7 @@ namespace KNmIcsprBD
                 // The server may have applied the delta before the timeout, so it is not sent
                 // again: the channel is rebuilt for the next call and the timeout is reported.
                 InicializaServer();
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -211,7 +211,7 @@ namespace KNmIcsprBD
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -236,7 +236,7 @@ namespace KNmIcsprBD
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -261,7 +261,7 @@ namespace KNmIcsprBD
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -286,7 +286,7 @@ namespace KNmIcsprBD
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -310,7 +310,7 @@ namespace KNmIcsprBD
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -385,11 +385,11 @@ namespace KNmIcsprBD
             }
             catch (System.ServiceModel.CommunicationException exo)
             {
-                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + MensajeInactividad);
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -409,11 +409,11 @@ namespace KNmIcsprBD
             }
             catch (System.ServiceModel.CommunicationException exo)
             {
-                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -434,11 +434,11 @@ namespace KNmIcsprBD
             }
             catch (System.ServiceModel.CommunicationException exo)
             {
-                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -462,11 +462,11 @@ namespace KNmIcsprBD
             }
             catch (System.ServiceModel.CommunicationException exo)
             {
-                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -489,11 +489,11 @@ namespace KNmIcsprBD
             }
             catch (System.ServiceModel.CommunicationException exo)
             {
-                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -514,11 +514,11 @@ namespace KNmIcsprBD
             }
             catch (System.ServiceModel.CommunicationException exo)
             {
-                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(exo.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tim)
             {
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -562,7 +562,7 @@ namespace KNmIcsprBD
                 // The server may have run the statement before the timeout, so it is not sent
                 // again: the channel is rebuilt for the next call and the timeout is reported.
                 InicializaServer(); 
-                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tim.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
